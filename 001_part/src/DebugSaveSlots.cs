@@ -50,7 +50,7 @@ public class DebugSaveSlots : MonoBehaviour
 		MacroManager macro_manager = MacroManager.GetInstance();
 		if (macro_manager != null)
 		{
-			LevelConfig[] level_configs = macro_manager.GetLevelConfigList();
+			MacroManager.LevelConfig[] level_configs = macro_manager.GetLevelConfigList();
 			// Out-of-range indices are ignored rather than reset.
 			if (_sequence_index >= 0 && _sequence_index < level_configs.Length)
 			{

@@ -307,6 +307,6 @@ public class DialogDisplay : MonoBehaviour {
 
     private string ProcessText(Robot _robot, string _text) {
         ReplacementState replacementState = LevelUtil.GetReplacementState();
-        return replacementState.ApplyReplacements(_text, _robot.GetInstanceReplacementMap());
+        return replacementState.ApplyReplacements(_text, _robot.GetInstanceReplacementMap(), null, null);
     }
 }

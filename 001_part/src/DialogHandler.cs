@@ -190,7 +190,7 @@ public class DialogHandler : MonoBehaviour
 		}
 		// The exit reply is added last, and only on player-choice nodes, unless the node disables
 		// it or exit has already been picked.
-		if (!m_ExitNodeActivated && !_node.GetDisableExitOption() && _node.GetOptionBehavior() == DialogNode.OptionBehavior.Player)
+		if (!m_ExitNodeActivated && !_node.GetDisableExitOption() && _node.GetOptionBehavior() == DialogNode.OptionBehavior.PlayerChoice)
 		{
 			option_list.Add(m_ExitNode);
 		}
@@ -315,7 +315,7 @@ public class DialogHandler : MonoBehaviour
 			List<DialogNode> option_list = GetAvailableOptionList(_node);
 			switch(_node.GetOptionBehavior())
 			{
-			case DialogNode.OptionBehavior.Player:
+			case DialogNode.OptionBehavior.PlayerChoice:
 				dialog_history_state.SetTraversedOptionNodeId(m_DialogData, _node.GetId());
 				yield return AddOptionList(_display, option_list);
 				ExecutePendingActions();
@@ -401,7 +401,7 @@ public class DialogHandler : MonoBehaviour
 			new_traversed_list.Add(traversed_node);
 			// The first node that waits for a player choice ends the replay, because the options
 			// are rebuilt from live state below.
-			if (cur_node.GetOptionBehavior() == DialogNode.OptionBehavior.Player)
+			if (cur_node.GetOptionBehavior() == DialogNode.OptionBehavior.PlayerChoice)
 			{
 				option_node = cur_node;
 				break;

@@ -116,7 +116,7 @@ public class DialogState
 
       SaveGameManager save_manager = SaveGameManager.GetInstance();
       save_manager.SetDisableFlag(
-        8, false
+        SaveGameManager.SaveDisableFlag.CheckpointDialog, false
       );
 
       save_manager.RequestSave();

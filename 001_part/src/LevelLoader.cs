@@ -39,7 +39,7 @@ public class LevelLoader : MonoBehaviour
     SaveGameManager save_game_manager = SaveGameManager.GetInstance();
     // Flag 16 blocks saving while the scene loads, so no save is written from a half-built state.
     save_game_manager.SetDisableFlag( 
-      16, true
+      SaveGameManager.SaveDisableFlag.Loader, true
     );
 
     SceneManager.LoadScene( "GameScene" );
@@ -48,7 +48,7 @@ public class LevelLoader : MonoBehaviour
     yield return null;
 
     save_game_manager.SetDisableFlag( 
-      16, false
+      SaveGameManager.SaveDisableFlag.Loader, false
     );
 
     MacroManager macro_manager = MacroManager.GetInstance();
@@ -63,7 +63,7 @@ public class LevelLoader : MonoBehaviour
     
     SaveGameManager save_game_manager = SaveGameManager.GetInstance();
     save_game_manager.SetDisableFlag( 
-      16, true
+      SaveGameManager.SaveDisableFlag.Loader, true
     );
 
     SceneManager.LoadScene( "GameScene" );
@@ -73,7 +73,7 @@ public class LevelLoader : MonoBehaviour
     save_game_manager.LoadSave( _save_path );
 
     save_game_manager.SetDisableFlag( 
-      16, false
+      SaveGameManager.SaveDisableFlag.Loader, false
     );
 
     SaveGame save_game = save_game_manager.GetSaveGame();

@@ -44,6 +44,15 @@ public class SaveGameManager : Singleton<SaveGameManager>
 	public const int s_DisableDialog = 8;
 	public const int s_DisableLoader = 16;
 
+	public enum SaveDisableFlag
+	{
+		Macro = s_DisableMacro,
+		Sequence = s_DisableSequence,
+		Station = s_DisableStation,
+		CheckpointDialog = s_DisableDialog,
+		Loader = s_DisableLoader
+	}
+
 	private const string s_SaveGameFile = "savegame.sav";
 	private const string s_MacroSaveFile = "macrosave.sav";
 	private const string s_LevelSaveGameFile = "level";
@@ -248,6 +257,8 @@ public class SaveGameManager : Singleton<SaveGameManager>
 
 	private void SaveDebugSlotToDisk(int _index)
 	{
+		SaveToDisk(GetDebugSlotPath(_index));
+		GameUI.GetInstance().GetDebugDisplay().ShowSaveSlot(_index);
 	}
 
 	public void LoadSave(string _filename)
@@ -258,15 +269,15 @@ public class SaveGameManager : Singleton<SaveGameManager>
 		file.Close();
 	}
 
-	public void SetDisableFlag(int _flag, bool _disabled)
+	public void SetDisableFlag(SaveDisableFlag _flag, bool _disabled)
 	{
 		if (_disabled)
 		{
-			m_DisableFlag |= _flag;
+			m_DisableFlag |= (int)_flag;
 		}
 		else
 		{
-			m_DisableFlag &= ~_flag;
+			m_DisableFlag &= ~(int)_flag;
 		}
 	}
 

@@ -14,7 +14,7 @@ public class TrackStation : TrackNode {
         _robot.transform.parent = transform;
         Vector3 end_pos = new Vector3(0f, 0f, m_StoppingPoint);
         RobotSpawn spawn = _robot.GetRobotSpawn();
-        float dir = (spawn.GetEnterSide() == RobotSpawn.Side.ROBOT_RIGHT) ? -1f : 1f;
+        float dir = (spawn.GetEnterSide() == TrainManager.Side.Right) ? -1f : 1f;
         // The side offset grows half a unit per enter position: position 2 gives 3.5, placed at x
         // -3.5 on the right side.
         float x_offset = 2.5f + 0.5f * _robot.GetEnterPosition();

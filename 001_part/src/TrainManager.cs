@@ -31,6 +31,7 @@ public class TrainManager : MonoBehaviour
 
 	public enum Seat
 	{
+		Invalid = -1,
 		LeftBack,
 		LeftMiddle,
 		LeftFront,

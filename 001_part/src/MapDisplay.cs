@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Selnelin {
+    /// <summary>
+    /// The map panel held by GameUI.
+    /// </summary>
+    public class MapDisplay : MonoBehaviour {
+    }
+}

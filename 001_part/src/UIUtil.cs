@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class UIUtil
+{
+	public static readonly Color s_BlackColor = Color.black;
+}
