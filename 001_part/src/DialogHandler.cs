@@ -102,6 +102,7 @@ public class DialogHandler : MonoBehaviour
 		GameUI ui = GameUI.GetInstance();
 		DialogDisplay display = ui.GetDialogDisplay();
 		display.SetHandler(m_Robot);
+		SetState(InternalState.Active);
 
 		DialogHistoryState history_state = LevelUtil.GetDialogHistoryState();
 		int checkpoint_index = history_state.GetCheckpoint(m_DialogData);
@@ -116,10 +117,6 @@ public class DialogHandler : MonoBehaviour
 			List<SaveDialogTraversedNode> traversed_node_list = history_state.GetTraversedNodeList(m_DialogData);
 			StartCoroutine(DoContinueFromCheckpoint(display, traversed_node_list, checkpoint_index));
 		}
-
-		// Set after the first node starts. This works because DoDialogNodeSelection runs
-		// synchronously only up to its first yield, and m_EndDialog is first read after that.
-		SetState(InternalState.Active);
 	}
 
 	public void RestoreDialog()

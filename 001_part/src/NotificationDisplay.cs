@@ -51,7 +51,7 @@ public class NotificationDisplay : MonoBehaviour {
     /// A display already running takes up notices queued since it started.
     /// </summary>
     public void DisplayPending() {
-        if (m_DisplayCoroutine == null && gameObject.activeInHierarchy) {
+        if (m_DisplayCoroutine == null && m_PendingQueue.Count > 0 && gameObject.activeInHierarchy) {
             m_DisplayCoroutine = StartCoroutine(DoDisplayPending());
         }
     }
