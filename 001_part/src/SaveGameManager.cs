@@ -194,8 +194,12 @@ public class SaveGameManager : Singleton<SaveGameManager>
 	{
 		RequestSave();
 
-		// This could be a disabled request, so remember for it
-		m_SequenceIndex = _sequence_index;
+		// This could be a disabled request, so remember for it; a later retry without an index
+		// keeps it
+		if (_sequence_index >= 0)
+		{
+			m_SequenceIndex = _sequence_index;
+		}
 
 		// The immediate request should not be delayed
 		m_TimeSinceFirstRequest = s_SaveBatchDelayMax;

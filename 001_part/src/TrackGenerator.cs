@@ -193,5 +193,12 @@ public class TrackGenerator : MonoBehaviour
 
 		m_CurrentPosition = _save_data.m_CurrentPosition;
 		UpdateTrack();
+
+		// A station still ahead of the train is the one it was travelling to.
+		m_RequestedStation = GetLastStation();
+		if(m_RequestedStation != null && GetDistanceToNextStation() <= 0.01f)
+		{
+			m_RequestedStation = null;
+		}
 	}
 }
