@@ -254,16 +254,6 @@ namespace UnityEngine
 			m_IKPositionMap[_goal] = _position;
 		}
 
-		public float GetIKPositionWeight(AvatarIKGoal _goal)
-		{
-			return m_IKWeightMap.GetValueOrDefault(_goal);
-		}
-
-		public Vector3 GetIKPosition(AvatarIKGoal _goal)
-		{
-			return m_IKPositionMap.GetValueOrDefault(_goal);
-		}
-
 		/// <summary>
 		/// Advances the animator by a frame: a running transition plays on and ends after its duration;
 		/// otherwise the first transition out of the current state whose conditions hold is taken.
