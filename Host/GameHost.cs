@@ -63,6 +63,7 @@ public class GameHost
 			case "hint": note = Click<HintButton>(1, _button => _button.OnClick()); break;
 			case "closehint": note = Click<HintDisplay>(1, _display => _display.Deactivate()); break;
 			case "pause": note = Click<PauseMenuButton>(1, _button => _button.OnClick()); break;
+			case "resume": note = Click<Button>(1, _button => _button.onClick.Invoke(), "Resume"); break;
 			case "key" when Enum.TryParse(argument, true, out key): Engine.PressKey(key); break;
 			case "wait" when float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds):
 				RunSeconds(seconds);
@@ -99,16 +100,17 @@ public class GameHost
 
 	//------------------------------------------------------------------------//
 	/// <summary>
-	/// Clicks the _n-th (from 1) shown object of a kind, in hierarchy order, when its Button (if it
-	/// has one) takes clicks, as the event system would.
+	/// Clicks the _n-th (from 1) shown object of a kind (named _name, if given), in hierarchy order,
+	/// when its Button (if it has one) takes clicks, as the event system would.
 	/// </summary>
-	private string Click<T>(int _n, Action<T> _on_click) where T : Component
+	private string Click<T>(int _n, Action<T> _on_click, string _name = null) where T : Component
 	{
 		List<T> list = new List<T>();
 		foreach(Transform canvas in GetCanvasList())
 		{
 			Collect(canvas, list);
 		}
+		list.RemoveAll(_item => _name != null && _item.name != _name);
 		if(_n < 1 || _n > list.Count)
 		{
 			return s_Nothing;

@@ -15,6 +15,7 @@ using UnityEngine;
 ///   robot N | option N        click the Nth robot in the list, the Nth shown dialog option (from 1)
 ///   topic N                   click the Nth topic button (from 1)
 ///   hint | closehint | pause  click the hint button, the open hint panel, the pause button
+///   resume                    click the pause menu's Resume button
 ///   key K                     press key K (a KeyCode name) for one frame
 ///   wait S                    let S seconds pass
 ///   quit                      end

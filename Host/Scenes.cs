@@ -249,7 +249,7 @@ public static class Scenes
 		player.transform.eulerAngles = new Vector3(0.0f, 180.0f, 0.0f);
 		Transform player_head;
 		RobotAnimation player_animation = BuildBody(player, null, null, out player_head);
-		Set(player_animation, "m_Seat", TrainManager.Seat.LeftFront);
+		SetAll(player_animation, new object[] { "m_Seat", TrainManager.Seat.LeftFront, "m_AlwaysDoAmbient", true });
 		PlayerRobot player_robot = Add<PlayerRobot>(player, "m_RobotAnimation", player_animation, "m_HeadTransform", player_head, "m_MarkerTransform", Node("Marker", player.transform).transform,
 			"m_SeatedToOfferGun", new AnimationClip(), "m_OfferGun", new AnimationClip(), "m_TakeGun", new AnimationClip(), "m_AfterTakeGun", new AnimationClip());
 
@@ -340,6 +340,7 @@ public static class Scenes
 		HintDisplay hint_display = Add<HintDisplay>(hint_panel.gameObject, "m_Text", Label("Hint", hint_panel));
 		RectTransform pause_menu = Ui("PauseMenu", canvas.transform);
 		Label("PauseTitle", pause_menu, "Paused");
+		Label("Resume", pause_menu, "Resume").gameObject.AddComponent<Button>().onClick.AddListener(() => MacroManager.GetInstance().SetPauseMenuActive(false));
 		RectTransform blackout = Ui("Blackout", canvas.transform);
 		blackout.gameObject.AddComponent<Image>().color = Color.black;
 		blackout.gameObject.AddComponent<GridFill>();

@@ -96,6 +96,8 @@ public class MacroManager : MonoBehaviour
 		{
 			s_Instance = null;
 		}
+		// A pause must not outlast the game scene.
+		Time.timeScale = 1.0f;
 	}
 
 	//------------------------------------------------------------------------//
@@ -449,7 +451,7 @@ public class MacroManager : MonoBehaviour
 		// Exits are staggered in seat exit order, each robot waiting out the leave times of those
 		// before it.
 		List<Robot> exit_list = m_RobotSpawnState.GetReadyForExitList();
-		SortBySeat(exit_list, TrainManager.s_SeatExitOrder);
+		SortBySeat(exit_list, TrainManager.GetSeatExitOrder);
 		float delay_time = 0.0f;
 		foreach(Robot robot in exit_list)
 		{
@@ -472,7 +474,7 @@ public class MacroManager : MonoBehaviour
 		List<Robot> enter_list = m_RobotSpawnState.GetReadyToEnterList();
 		if(m_EnterTimer <= 0.0f && enter_list.Count > 0)
 		{
-			SortBySeat(enter_list, TrainManager.s_SeatEntranceOrder);
+			SortBySeat(enter_list, TrainManager.GetSeatEnterOrder);
 			Robot robot = enter_list[0];
 			robot.StartEntrance();
 			m_EnterTimer = GetTimeOrDefault(robot.GetRobotSpawn().GetEnterTime(), s_DefaultEnterTime);
@@ -480,9 +482,9 @@ public class MacroManager : MonoBehaviour
 	}
 
 	//------------------------------------------------------------------------//
-	private static void SortBySeat(List<Robot> _robot_list, int[] _seat_order)
+	private static void SortBySeat(List<Robot> _robot_list, Func<TrainManager.Seat, int> _get_seat_order)
 	{
-		_robot_list.Sort((a, b) => _seat_order[(int)a.GetRobotSpawn().GetSeat()].CompareTo(_seat_order[(int)b.GetRobotSpawn().GetSeat()]));
+		_robot_list.Sort((a, b) => _get_seat_order(a.GetRobotSpawn().GetSeat()).CompareTo(_get_seat_order(b.GetRobotSpawn().GetSeat())));
 	}
 
 	//------------------------------------------------------------------------//

@@ -33,10 +33,6 @@ namespace UnityEngine
 	{
 		[SerializeField] private Keyframe[] m_Keys;
 
-		public AnimationCurve() : this(new Keyframe[0])
-		{
-		}
-
 		public AnimationCurve(params Keyframe[] _keys)
 		{
 			m_Keys = (Keyframe[])_keys.Clone();

@@ -6,8 +6,6 @@ namespace UnityEngine
 {
 	public enum AvatarIKGoal
 	{
-		LeftFoot,
-		RightFoot,
 		LeftHand,
 		RightHand
 	}
@@ -143,11 +141,6 @@ namespace UnityEngine
 		private float m_NextTime;
 		private float m_TransitionTime;
 
-		private Vector3 m_LookAtPosition;
-		private float m_LookAtWeight;
-		private Dictionary<AvatarIKGoal, Vector3> m_IKPositionMap = new Dictionary<AvatarIKGoal, Vector3>();
-		private Dictionary<AvatarIKGoal, float> m_IKWeightMap = new Dictionary<AvatarIKGoal, float>();
-
 		public RuntimeAnimatorController runtimeAnimatorController
 		{
 			get { return m_Controller; }
@@ -234,24 +227,21 @@ namespace UnityEngine
 			return _state == null ? new AnimatorStateInfo() : new AnimatorStateInfo { shortNameHash = StringToHash(_state.m_Name), normalizedTime = _time / _state.m_Length };
 		}
 
+		// Look-at and IK move only what is drawn, and nothing here draws.
 		public void SetLookAtWeight(float _weight, float _body_weight, float _head_weight, float _eyes_weight, float _clamp_weight)
 		{
-			m_LookAtWeight = _weight;
 		}
 
 		public void SetLookAtPosition(Vector3 _position)
 		{
-			m_LookAtPosition = _position;
 		}
 
 		public void SetIKPositionWeight(AvatarIKGoal _goal, float _weight)
 		{
-			m_IKWeightMap[_goal] = _weight;
 		}
 
 		public void SetIKPosition(AvatarIKGoal _goal, Vector3 _position)
 		{
-			m_IKPositionMap[_goal] = _position;
 		}
 
 		/// <summary>

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: art assets, blank named placeholders here.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -25,16 +24,8 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		private Dictionary<string, float> m_FloatMap = new Dictionary<string, float>();
-
 		public void SetFloat(string _name, float _value)
 		{
-			m_FloatMap[_name] = _value;
-		}
-
-		public float GetFloat(string _name)
-		{
-			return m_FloatMap.GetValueOrDefault(_name);
 		}
 	}
 }

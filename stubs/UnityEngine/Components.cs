@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: components that hold values (camera, light, renderer, audio, video) and
 // the drawing calls, which draw nothing as there is no screen.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -28,19 +27,8 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		private List<AudioClip> m_PlayedList = new List<AudioClip>();
-
 		public void PlayOneShot(AudioClip _clip)
 		{
-			m_PlayedList.Add(_clip);
-		}
-
-		/// <summary>
-		/// Stand-in only: every clip played so far, in order.
-		/// </summary>
-		public List<AudioClip> GetPlayedList()
-		{
-			return m_PlayedList;
 		}
 	}
 

@@ -19,11 +19,6 @@ namespace UnityEngine.Events
 			m_Listeners.Add(_call);
 		}
 
-		public void RemoveListener(UnityAction _call)
-		{
-			m_Listeners.Remove(_call);
-		}
-
 		public void Invoke()
 		{
 			// A copy, so a listener may add or remove listeners while being called.

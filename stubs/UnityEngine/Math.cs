@@ -20,7 +20,6 @@ namespace UnityEngine
 		public float sqrMagnitude { get { return x * x + y * y; } }
 
 		public static implicit operator Vector2(Vector3 _v) { return new Vector2(_v.x, _v.y); }
-		public static implicit operator Vector3(Vector2 _v) { return new Vector3(_v.x, _v.y, 0.0f); }
 	}
 
 	[Serializable]
@@ -35,10 +34,6 @@ namespace UnityEngine
 			x = _x;
 			y = _y;
 			z = _z;
-		}
-
-		public Vector3(float _x, float _y) : this(_x, _y, 0.0f)
-		{
 		}
 
 		public static Vector3 zero { get { return new Vector3(0.0f, 0.0f, 0.0f); } }
@@ -195,10 +190,6 @@ namespace UnityEngine
 			g = _g;
 			b = _b;
 			a = _a;
-		}
-
-		public Color(float _r, float _g, float _b) : this(_r, _g, _b, 1.0f)
-		{
 		}
 
 		public static Color white { get { return new Color(1.0f, 1.0f, 1.0f, 1.0f); } }

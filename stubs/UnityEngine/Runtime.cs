@@ -50,11 +50,6 @@ namespace UnityEngine
 			Engine.LogWriter.WriteLine(_message);
 		}
 
-		public static void LogWarning(object _message)
-		{
-			Engine.LogWriter.WriteLine("Warning: " + _message);
-		}
-
 		public static void LogError(object _message)
 		{
 			Engine.LogWriter.WriteLine("Error: " + _message);
@@ -118,12 +113,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
-		Return = 13,
-		Escape = 27,
-		Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+		S = 115
 	}
 
 	/// <summary>

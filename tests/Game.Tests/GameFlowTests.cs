@@ -124,14 +124,30 @@ public class GameFlowTests : IDisposable
 
 	//------------------------------------------------------------------------//
 	[Fact]
-	public void PauseButtonShowsPauseMenuAndStopsTime()
+	public void PauseButtonShowsPauseMenuAndStopsTimeUntilResumedOrLeft()
 	{
 		GameHost host = Begin();
-		Play.Run(host, "new", "wait 8", "robot 1");
+		Assert.StartsWith("(nothing to click)", Play.Run(host, "new", "wait 8", "resume"));
+		host.Run("robot 1");
 		string screen = host.Run("pause");
 		Has(screen, "PauseTitle: Paused");
-		Assert.Equal(screen, Play.Run(host, "wait 10"));
-		Assert.Equal(0.0f, Time.timeScale);
+		Assert.Equal(screen, Play.Run(host, "wait 5"));
+		Assert.DoesNotContain("This is the Red Line.", screen);
+		screen = Play.Run(host, "resume", "wait 4");
+		Has(screen, "NPCLine: This is the Red Line.");
+		Assert.DoesNotContain("Paused", screen);
+
+		Play.Run(host, "pause", "menu");
+		Has(Play.Run(host, "new", "wait 8"), "Robot: Chief Vera Volt", "Robot: Mx.");
+	}
+
+	//------------------------------------------------------------------------//
+	[Fact]
+	public void LoadingASaveMadeInAGunPoseRunsWithoutError()
+	{
+		GameHost host = Begin();
+		Has(Play.Run(host, "new", "wait 8", "robot 2", "wait 4", "option 3", "wait 4", "option 1", "wait 4", "save 1", "load 1", "wait 2"),
+			"PlayerLine: Dim the lights?");
 	}
 
 	//------------------------------------------------------------------------//
