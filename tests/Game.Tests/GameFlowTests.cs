@@ -132,6 +132,7 @@ public class GameFlowTests : IDisposable
 		string screen = host.Run("pause");
 		Has(screen, "PauseTitle: Paused");
 		Assert.Equal(screen, Play.Run(host, "wait 5"));
+		Assert.Equal(0.0f, Time.timeScale);
 		Assert.DoesNotContain("This is the Red Line.", screen);
 		screen = Play.Run(host, "resume", "wait 4");
 		Has(screen, "NPCLine: This is the Red Line.");
