@@ -54,9 +54,7 @@ public class CameraManager : MonoBehaviour {
         m_ActiveCameraTimer += dt;
 
         if (m_RequestedStatus.m_State != InternalState.Invalid) {
-            // Only the state is compared, so a request for another character in the already active
-            // state is dropped.
-            if (m_RequestedStatus.m_State == m_ActiveStatus.m_State) {
+            if (m_RequestedStatus.m_State == m_ActiveStatus.m_State && m_RequestedStatus.m_SequenceIndex == m_ActiveStatus.m_SequenceIndex && m_RequestedStatus.m_CharacterIndex == m_ActiveStatus.m_CharacterIndex) {
                 m_RequestedStatus.m_State = InternalState.Invalid;
             } else {
                 m_Timer -= dt;

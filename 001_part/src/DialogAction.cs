@@ -237,8 +237,7 @@ public class DialogAction
 	}
 
 	/// <summary>
-	/// Shallow copy: the light setting and video clip are shared with the source, so editing the
-	/// clone's light fields also changes the source.
+	/// The video clip is shared with the source; the light setting is copied.
 	/// </summary>
 	public DialogAction EditorClone()
 	{
@@ -255,7 +254,13 @@ public class DialogAction
 			m_HintId = this.m_HintId,
 			m_OtherNodeId = this.m_OtherNodeId,
 			m_VideoClip = this.m_VideoClip,
-			m_LightSetting = this.m_LightSetting,
+			m_LightSetting = (this.m_LightSetting == null) ? null : new DynamicLightSetting
+			{
+				m_Index = this.m_LightSetting.m_Index,
+				m_Color = this.m_LightSetting.m_Color,
+				m_Intensity = this.m_LightSetting.m_Intensity,
+				m_Range = this.m_LightSetting.m_Range,
+			},
 			m_Weight = this.m_Weight,
 			m_Time = this.m_Time,
 		};

@@ -44,6 +44,7 @@ public class DialogFocusPointItem : MonoBehaviour {
                 m_Button.SetInteractable(_interactable);
             }
         } else {
+            StopColorFlash();
             m_Button.SetInteractable(_interactable);
         }
     }

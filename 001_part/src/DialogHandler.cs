@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 public class DialogHandler : MonoBehaviour
 {
@@ -217,12 +218,11 @@ public class DialogHandler : MonoBehaviour
 		{
 			m_DialogData = robot_dialog_data;
 			int exit_node_id = robot_dialog_data.GetExitNodeId();
+			m_ExitNode = null;
 			if (exit_node_id >= 0) 
 			{
 				m_ExitNode = robot_dialog_data.GetNodeById(exit_node_id);
 			}
-			// m_ExitNode is not reset here, so a generated exit node can be kept from earlier data
-			// when the new data has no authored exit node.
 			if (m_ExitNode == null)
 			{
 				string exit_text = robot_dialog_data.GetExitText();
@@ -436,11 +436,13 @@ public class DialogHandler : MonoBehaviour
 					yield return AddPlayerText(_display, m_Robot, valid_node, null, vol_list);
 				}
 
-				// This branch dereferences option_node, so it expects a player-choice node to come
-				// after the resume point.
-				dialog_history.SetTraversedOptionNodeId(m_DialogData, option_node.GetId());
-				List<DialogNode> option_list = GetAvailableOptionList(option_node);
-				yield return AddOptionList(_display, option_list);
+				// Without a player-choice node after the resume point there are no options to show.
+				if (option_node != null)
+				{
+					dialog_history.SetTraversedOptionNodeId(m_DialogData, option_node.GetId());
+					List<DialogNode> option_list = GetAvailableOptionList(option_node);
+					yield return AddOptionList(_display, option_list);
+				}
 			}
 		}
 		else if (option_node != null) 
@@ -553,7 +555,7 @@ public class DialogHandler : MonoBehaviour
 			string string_value = match.Groups["amount"].Value;
 			// A missing amount, or one that cannot be parsed (such as "." alone), falls back to a
 			// pause of 1 second.
-			if (string.IsNullOrEmpty(string_value) || !float.TryParse(string_value, out _pause_time))
+			if (string.IsNullOrEmpty(string_value) || !float.TryParse(string_value, NumberStyles.Float, CultureInfo.InvariantCulture, out _pause_time))
 			{
 				_pause_time = 1.0f;
 			}

@@ -32,9 +32,7 @@ public class DialogScrollContainer : UIBehaviour {
 
     public void Update() {
         Vector3 pos = transform.localPosition;
-        // Compared against the negated ideal value while easing toward the positive ideal value;
-        // when the ideal value is 0 both match.
-        if (pos.y != -m_IdealPosY) {
+        if (pos.y != m_IdealPosY) {
             float expFactor = m_DialogDisplay.GetScrollExpFactor();
             pos.y = MathUtil.DeltExpGainF(pos.y, m_IdealPosY, -expFactor, Time.deltaTime);
             transform.localPosition = pos;

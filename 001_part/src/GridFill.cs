@@ -22,6 +22,6 @@ public class GridFill : MonoBehaviour
     void OnDisable()
     {
       // Resets the shader fade on disable; the material may be shared with other Images using it.
-      if(ZeroOnDisable && gridMat) gridMat.SetFloat("_Fade",0);
+      if(ZeroOnDisable && gridMat) { gridMat.SetFloat("_Fade",0); prevFill = 0; }
     }
 }

@@ -80,5 +80,7 @@ public class LevelLoader : MonoBehaviour
     
     MacroManager macro_manager = MacroManager.GetInstance();
     macro_manager.StartFromSaveGame( save_game );
+
+    InstanceUtil.DestroyInstance( gameObject );
   }
 }

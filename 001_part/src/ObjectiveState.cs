@@ -88,8 +88,8 @@ public class ObjectiveState
             }
         }
 
-        // Auto-start objectives run through StartObjective, which raises a notification only the
-        // first time a status is started.
+        // Auto-start objectives not started yet run through StartObjective; started ones were
+        // listed above, or are finished.
         foreach (KeyValuePair<string, Objective> objective_pair in m_ObjectiveMap)
         {
             Objective objective = objective_pair.Value;
@@ -97,8 +97,9 @@ public class ObjectiveState
             {
                 int objective_sequence_index = objective.GetSequenceIndex();
 
-                if (objective_sequence_index < 0 ||
-                    objective_sequence_index == sequence_index)
+                if ((objective_sequence_index < 0 ||
+                    objective_sequence_index == sequence_index) &&
+                    !GetStatusById(objective_pair.Key).m_Started)
                 {
                     StartObjective(objective_pair.Key);
                 }

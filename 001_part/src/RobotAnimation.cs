@@ -244,9 +244,8 @@ public class RobotAnimation : MonoBehaviour {
 	/// Check to see if we're in an animation related to taking a gun.
 	/// true if in such an animation, false otherwise.
 	public bool IsGunAnimation() {
-		// This needs m_Robot, unlike Update's seat lookup, which allows it to be null.
-		RobotSpawn robot_spawn = m_Robot.GetRobotSpawn();
-		if(robot_spawn.GetGunAttach() == RobotSpawn.GunAttach.Hand) {
+		// Without a robot there is no spawn to hold a gun, as Update's seat lookup allows.
+		if(m_Robot != null && m_Robot.GetRobotSpawn().GetGunAttach() == RobotSpawn.GunAttach.Hand) {
 			AnimatorStateInfo state_info = m_Animator.GetCurrentAnimatorStateInfo(0);
 			int id = state_info.shortNameHash;
 			if(Array.IndexOf(s_GunAnimatinoHashList, id) >= 0) {

@@ -253,9 +253,8 @@ public class SaveGameManager : Singleton<SaveGameManager>
 			macro.RefreshSaveGame(m_SaveGame);
 
 			BinaryFormatter bf = SerializeUtil.CreateBinaryFormatter();
-			FileStream file = File.Open(_filename, FileMode.Create, FileAccess.Write);
+			using FileStream file = File.Open(_filename, FileMode.Create, FileAccess.Write);
 			bf.Serialize(file, m_SaveGame);
-			file.Close();
 		}
 	}
 
@@ -268,9 +267,8 @@ public class SaveGameManager : Singleton<SaveGameManager>
 	public void LoadSave(string _filename)
 	{
 		BinaryFormatter bf = SerializeUtil.CreateBinaryFormatter();
-		FileStream file = File.OpenRead(_filename);
+		using FileStream file = File.OpenRead(_filename);
 		m_SaveGame = (SaveGame)bf.Deserialize(file);
-		file.Close();
 	}
 
 	public void SetDisableFlag(SaveDisableFlag _flag, bool _disabled)
@@ -298,10 +296,9 @@ public class SaveGameManager : Singleton<SaveGameManager>
 			string filename = GetMacroSavePath();
 			if (File.Exists(filename))
 			{
-				FileStream file = File.OpenRead(filename);
+				using FileStream file = File.OpenRead(filename);
 				BinaryFormatter bf = SerializeUtil.CreateBinaryFormatter();
 				m_MacroSave = (MacroSave)bf.Deserialize(file);
-				file.Close();
 			}
 			else
 			{
@@ -315,9 +312,8 @@ public class SaveGameManager : Singleton<SaveGameManager>
 		BinaryFormatter bf = SerializeUtil.CreateBinaryFormatter();
 
 		string filename = GetMacroSavePath();
-		FileStream file = File.Open(filename, FileMode.Create, FileAccess.Write);
+		using FileStream file = File.Open(filename, FileMode.Create, FileAccess.Write);
 		bf.Serialize(file, m_MacroSave);
-		file.Close();
 	}
 
 	public MacroSave GetMacroSave()

@@ -182,7 +182,7 @@ public class SubwayCar : MonoBehaviour
         // manage adding a station
 
         // if we are beyond the station distance bring in the next station
-        if (_poolWalls[0].Length + _currentLength > _distRemaining && !_addedStationThisCycle)
+        if (_poolWalls.Count > 0 && _poolWalls[0].Length + _currentLength > _distRemaining && !_addedStationThisCycle)
         {
             // fit a custom wall in between the revealed station and current position
             FillerWall.gameObject.transform.localScale = new Vector3(7f, 7f, _distRemaining - _currentLength);

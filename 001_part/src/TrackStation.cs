@@ -21,8 +21,9 @@ public class TrackStation : TrackNode {
         Vector3 p = end_pos;
         p.x = dir * x_offset;
         _robot.transform.localPosition = p;
-        // A world yaw of 90 or -90 turns the robot toward the track centre line from either side.
-        _robot.transform.eulerAngles = new Vector3(0, -90f * dir, 0);
+        // A yaw of 90 or -90 in the station's space turns the robot toward the track centre line
+        // from either side.
+        _robot.transform.localEulerAngles = new Vector3(0, -90f * dir, 0);
     }
 
     protected void OnDrawGizmosSelected() {

@@ -341,7 +341,7 @@ public class TrainPathingAgent : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Rotation speed ramps up by the acceleration each call and is capped by a deceleration limit
+	/// Rotation speed ramps up at the acceleration per second and is capped by a deceleration limit
 	/// that shrinks with the remaining angle, with a floor of one tenth of max. At 90 degrees left,
 	/// with max 360 and acceleration 360, the cap is 90 degrees per second.
 	/// </summary>
@@ -370,7 +370,7 @@ public class TrainPathingAgent : MonoBehaviour
 		// Increment speed.
 		float speed = m_RotationSpeed * angle_sign;
 
-		speed = Mathf.Min(speed + m_RotationAccel, deceleration);
+		speed = Mathf.Min(speed + m_RotationAccel * _time_step, deceleration);
 
 		m_RotationSpeed = speed * angle_sign;
 

@@ -310,6 +310,15 @@ public class ConversationTests
 		Assert.Single(Regex.Matches(screen, "Where were we\\?"));
 		Assert.DoesNotContain("stranger", screen);
 		Assert.Contains("Option: Call me Sparky.", screen);
+
+		// A reply with no choice after it, as when its chain ends the talk, shows again without options.
+		Say(host, "Call me Sparky.", 2);
+		Say(host, "Goodbye. [end the talk]", 3);
+		LevelUtil.GetDialogHistoryState().GetTraversedNodeList(LevelUtil.GetRobotSpawnState().GetRobotById("L1_Mechanic_mechanic").GetDialogData()).RemoveRange(1, 2);
+		host.Run("robot 1");
+		screen = Watch(host, 3);
+		Assert.Contains("Sure thing, Sparky.", screen);
+		Assert.DoesNotContain("Option:", screen);
 		Assert.DoesNotContain("Exception", m_Log.ToString());
 	}
 

@@ -149,6 +149,10 @@ public class GameFlowTests : IDisposable
 		GameHost host = Begin();
 		Has(Play.Run(host, "new", "wait 8", "robot 2", "wait 4", "option 3", "wait 4", "option 1", "wait 4", "save 1", "load 1", "wait 2"),
 			"PlayerLine: Dim the lights?");
+
+		// A body without a robot that does not always look around is in no gun pose.
+		Scenes.Set(LevelUtil.GetPlayerRobot().GetRobotAnimation(), "m_AlwaysDoAmbient", false);
+		Play.Run(host, "wait 1");
 	}
 
 	//------------------------------------------------------------------------//
@@ -186,6 +190,14 @@ public class GameFlowTests : IDisposable
 			Has(host.GetScreen(), "camera: " + camera + "\n");
 		}
 		Has(Play.Run(host, "option 7", "wait 4"), "camera: L1 Wide");
+
+		// A character camera asked for another robot while one is shown cuts to that robot.
+		CameraManager cameras = LevelUtil.GetCameraManager();
+		RobotSpawnState spawns = LevelUtil.GetRobotSpawnState();
+		cameras.SetCharacterCamera(spawns.GetRobotSpawnById("L1_Conductor_conductor"), false);
+		Has(Play.Run(host, "wait 2"), "camera: L1 Character 1\n");
+		cameras.SetCharacterCamera(spawns.GetRobotSpawnById("L1_Mechanic_mechanic"), false);
+		Has(Play.Run(host, "wait 2"), "camera: L1 Character 2\n");
 	}
 
 	//------------------------------------------------------------------------//
@@ -219,6 +231,10 @@ public class GameFlowTests : IDisposable
 		host.Run("key S");
 		Assert.InRange(GetSpeed(Play.Run(host, "wait 1.4")), 35.0f, 65.0f);
 		Assert.Equal(100.0f, GetSpeed(Play.Run(host, "wait 1.6")));
+
+		// Every pooled wall laid: the tunnel waits for one to come back.
+		UnityEngine.Object.FindObjectOfType<SubwayCar>().NewWallCutoff = 100000.0f;
+		Assert.Equal(100.0f, GetSpeed(Play.Run(host, "wait 2")));
 	}
 
 	//------------------------------------------------------------------------//
