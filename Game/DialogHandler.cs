@@ -355,13 +355,13 @@ public class DialogHandler : MonoBehaviour
 	/// </summary>
 	private IEnumerator DoContinueFromCheckpoint(DialogDisplay _display, List<SaveDialogTraversedNode> _traversed_node_list, int _start_index)
 	{
-		// Copies the tail first, because ClearTraveralList below empties the history that
+		// Copies the tail first, because ClearTraversalList below empties the history that
 		// _traversed_node_list may refer to.
 		List<SaveDialogTraversedNode> traversed_list_copy = new List<SaveDialogTraversedNode>();
 		traversed_list_copy.AddRange(_traversed_node_list.GetRange(_start_index, _traversed_node_list.Count - _start_index));
 		
 		DialogHistoryState dialog_history = LevelUtil.GetDialogHistoryState();
-		dialog_history.ClearTraveralList(m_DialogData);
+		dialog_history.ClearTraversalList(m_DialogData);
 
 		List<SaveVolatile> vol_list = new List<SaveVolatile>();
 		yield return AddNPCText(_display, m_Robot, m_CheckpointNode, null, vol_list);

@@ -78,7 +78,7 @@ public class DialogHistoryState
 	/// <summary>
 	/// Empties the traversal list but keeps the checkpoint and seen flags.
 	/// </summary>
-	public void ClearTraveralList(DialogData _data)
+	public void ClearTraversalList(DialogData _data)
 	{
 		SaveDialog save = GetHistoryByData(_data);
 		save.m_TraversedNodeList.Clear();

@@ -58,10 +58,10 @@ public class DialogState
       Transform robot_marker_transform = _robot.GetMarkerTransform();
 
       PlayerRobot player_robot = LevelUtil.GetPlayerRobot();
-      RobotAnimation player_robot_animaiton = player_robot.GetRobotAnimation();
+      RobotAnimation player_robot_animation = player_robot.GetRobotAnimation();
       Transform player_marker_transform = player_robot.GetMarkerTransform();
 
-      player_robot_animaiton.SetLookAtTarget( robot_marker_transform );
+      player_robot_animation.SetLookAtTarget( robot_marker_transform );
       robot_animation.SetLookAtTarget( player_marker_transform );
 
       // Set only after the handler has started, so nothing during setup sees this robot as active

@@ -53,17 +53,17 @@ public class FocusPointState
       )
     )
     {
-      NotificationDisplay notificaiton_display = game_ui.GetNotificationDisplay();
+      NotificationDisplay notification_display = game_ui.GetNotificationDisplay();
       FocusPoint focus_point = GetFocusPoint( _focus_point );
-      notificaiton_display.FocusPointAdded( focus_point );
+      notification_display.FocusPointAdded( focus_point );
     }
     else if( !_value 
       && status.m_Unlocked 
     )
     {
-      NotificationDisplay notificaiton_display = game_ui.GetNotificationDisplay();
+      NotificationDisplay notification_display = game_ui.GetNotificationDisplay();
       FocusPoint focus_point = GetFocusPoint( _focus_point );
-      notificaiton_display.FocusPointRemoved( focus_point );
+      notification_display.FocusPointRemoved( focus_point );
     }
 
     status.m_Unlocked = _value;

@@ -24,7 +24,7 @@ public class RobotAnimation : MonoBehaviour {
 	/// <summary>
 	/// Any of these states counts as gun handling for look-at and arm locking.
 	/// </summary>
-	private static int[] s_GunAnimatinoHashList = new int[] {
+	private static int[] s_GunAnimationHashList = new int[] {
 		Animator.StringToHash("SeatedToOffer"),
 		Animator.StringToHash("Offer"),
 		Animator.StringToHash("Take"),
@@ -248,7 +248,7 @@ public class RobotAnimation : MonoBehaviour {
 		if(m_Robot != null && m_Robot.GetRobotSpawn().GetGunAttach() == RobotSpawn.GunAttach.Hand) {
 			AnimatorStateInfo state_info = m_Animator.GetCurrentAnimatorStateInfo(0);
 			int id = state_info.shortNameHash;
-			if(Array.IndexOf(s_GunAnimatinoHashList, id) >= 0) {
+			if(Array.IndexOf(s_GunAnimationHashList, id) >= 0) {
 				return true;
 			}
 		}

@@ -43,7 +43,7 @@ public class TrackGenerator : MonoBehaviour
 
 		// Station prefabs alternate with the station index.
 		TrackStation station = (TrackStation)AddNode(TrackNode.PrefabSource.Station, _station_index % m_StationPrefabList.Length, _station_index);
-		m_CurrentPosition = station.GetStoppointPoint();
+		m_CurrentPosition = station.GetStoppingPoint();
 
 		UpdateTrack();
 	}
@@ -80,7 +80,7 @@ public class TrackGenerator : MonoBehaviour
 			return 0.0f;
 		}
 
-		return m_RequestedStation.transform.localPosition.z + m_RequestedStation.GetStoppointPoint();
+		return m_RequestedStation.transform.localPosition.z + m_RequestedStation.GetStoppingPoint();
 	}
 
 	//------------------------------------------------------------------------//

@@ -6,7 +6,7 @@ using UnityEngine;
 public class TrackStation : TrackNode {
     [SerializeField] float m_StoppingPoint = 50f;
 
-    public float GetStoppointPoint() {
+    public float GetStoppingPoint() {
         return m_StoppingPoint;
     }
 
@@ -29,12 +29,12 @@ public class TrackStation : TrackNode {
     protected void OnDrawGizmosSelected() {
         base.OnDrawGizmosSelected();
 
-        Color old_Gzmos_color = Gizmos.color;
+        Color old_gizmos_color = Gizmos.color;
         Gizmos.color = Color.green;
 
         Vector3 end_pos = new Vector3(0f, 0f, m_StoppingPoint);
         Gizmos.DrawWireCube(transform.position + end_pos, new Vector3(20, 20, 0));
 
-        Gizmos.color = old_Gzmos_color;
+        Gizmos.color = old_gizmos_color;
     }
 }

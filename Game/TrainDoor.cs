@@ -40,7 +40,7 @@ public class TrainDoor : MonoBehaviour
 	/// Play jumps straight to the end state so a loaded door does not animate; SetOpen runs first
 	/// so the "Open" bool agrees with the played state.
 	/// </summary>
-	public void ApplySaveGamedata(bool _open)
+	public void ApplySaveGameData(bool _open)
 	{
 		SetOpen(_open);
 

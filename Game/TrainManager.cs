@@ -314,7 +314,7 @@ public class TrainManager : MonoBehaviour
 			TrainDoor door = m_DoorList[i];
 			// Doors beyond the saved array length load as closed.
 			bool open = _save_data.m_DoorOpenState.Length > i && _save_data.m_DoorOpenState[i];
-			door.ApplySaveGamedata(open);
+			door.ApplySaveGameData(open);
 		}
 	}
 

@@ -318,7 +318,7 @@ public class GameFlowTests : IDisposable
 				}
 			}
 			TrackStation station = track.GetLastStation();
-			Assert.Equal(0.0f, station.transform.localPosition.z + station.GetStoppointPoint(), 3);
+			Assert.Equal(0.0f, station.transform.localPosition.z + station.GetStoppingPoint(), 3);
 		}
 	}
 
@@ -353,7 +353,7 @@ public class GameFlowTests : IDisposable
 		Assert.Equal(distance, track.GetDistanceToNextStation(), 2);
 		track.AdvancePosition(distance, false);
 		Assert.False(track.IsReadyForStation());
-		Assert.Equal(0.0f, track.GetLastStation().transform.localPosition.z + track.GetLastStation().GetStoppointPoint(), 2);
+		Assert.Equal(0.0f, track.GetLastStation().transform.localPosition.z + track.GetLastStation().GetStoppingPoint(), 2);
 	}
 
 	//------------------------------------------------------------------------//
