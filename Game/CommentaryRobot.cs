@@ -38,8 +38,8 @@ public class CommentaryRobot : Robot
         int level_index = macro_manager.GetSequenceIndex();
         // Levels past the end of the dialog list reuse the last entry. With 3 entries, level 5
         // uses index 2.
-        DialogData out_data = m_DialogDataList[Mathf.Min(level_index, m_DialogDataList.Length - 1)];
-        m_SpawnData.SetDialogData(out_data);
+        DialogData dialog_data = m_DialogDataList[Mathf.Min(level_index, m_DialogDataList.Length - 1)];
+        m_SpawnData.SetDialogData(dialog_data);
         m_SpawnData.SetSequence(level_index, -1);
         return base.GetDialogData();
     }

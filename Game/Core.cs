@@ -27,12 +27,12 @@ public static class MathUtil
 
 		// linear :D
 		float delta = _target - _x;
-		float abs_delta = Mathf.Sign( delta );
-		float dist = delta * abs_delta;
+		float sign = Mathf.Sign( delta );
+		float dist = delta * sign;
 		// Taking the minimum caps the step at the remaining distance, so the value never
 		// overshoots. When already at the target, the sign is 0 and _x is returned.
 		float limit = Mathf.Min( scaled_delta, dist );
-		float result = _x + ( abs_delta * limit );
+		float result = _x + ( sign * limit );
 
 		return result;
 	}

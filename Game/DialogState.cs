@@ -101,8 +101,8 @@ public class DialogState
       player_robot_animation.ClearLookAtTarget();
       robot_animation.ClearLookAtTarget();
 
-      DialogHandler _dialog_handler = m_ActiveRobot.GetDialogHandler();
-      _dialog_handler.CloseDialog();
+      DialogHandler dialog_handler = m_ActiveRobot.GetDialogHandler();
+      dialog_handler.CloseDialog();
 
       // Cleared before the save request so the saved state shows no open conversation.
       m_ActiveRobot = null;

@@ -258,7 +258,7 @@ public class MacroManager : MonoBehaviour
 		m_RobotSpawnState.ApplySaveGameData(_save_game.m_RobotSpawnState, _save_game.m_RobotHistory);
 
 		m_PlayerRobot.ApplyGunState(_save_game.m_GunState);
-		foreach(Robot robot in m_RobotSpawnState.GetRobotToIdMap().Values)
+		foreach(Robot robot in m_RobotSpawnState.GetIdToRobotMap().Values)
 		{
 			robot.ApplyGunState(_save_game.m_GunState);
 		}
@@ -382,7 +382,7 @@ public class MacroManager : MonoBehaviour
 				}
 
 				bool all_seated = true;
-				foreach(Robot robot in m_RobotSpawnState.GetRobotToIdMap().Values)
+				foreach(Robot robot in m_RobotSpawnState.GetIdToRobotMap().Values)
 				{
 					all_seated &= robot.IsEntranceDone();
 				}
@@ -461,7 +461,7 @@ public class MacroManager : MonoBehaviour
 		}
 
 		TrackStation track_station = m_TrainManager.GetTrackGenerator().GetLastStation();
-		foreach(Robot robot in new List<Robot>(m_RobotSpawnState.GetRobotToIdMap().Values))
+		foreach(Robot robot in new List<Robot>(m_RobotSpawnState.GetIdToRobotMap().Values))
 		{
 			if(robot.IsExitDone())
 			{

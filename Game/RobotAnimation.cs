@@ -168,16 +168,16 @@ public class RobotAnimation : MonoBehaviour {
 
     private Vector3 ClampToLocalPos(Vector3 _world_pos) {
         Vector3 p = InstanceUtil.WorldToLocalPoint(transform, _world_pos);
-        float x = Mathf.Atan2(p.x, p.z);
-        float y = Mathf.Sign(x);
-        float angle = x * y;
+        float yaw = Mathf.Atan2(p.x, p.z);
+        float side = Mathf.Sign(yaw);
+        float angle = yaw * side;
         // The range is the full cone, so half of it applies to each side; 45° gives ±22.5°.
         float range = m_LookAtAngleRange * Mathf.Deg2Rad * 0.5f;
         if(angle > range) {
             float py = p.y;
             p.y = 0.0f;
             float magnitude = p.magnitude;
-            float r = range * y;
+            float r = range * side;
             // The point is put on the cone edge with the same horizontal distance and height kept,
             // and the side set by the sign.
             Vector3 clamped = new Vector3( magnitude * Mathf.Sin(r), py, magnitude * Mathf.Cos(r) );

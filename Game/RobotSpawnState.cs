@@ -162,7 +162,7 @@ public class RobotSpawnState
         return false;
     }
 
-    public Dictionary<string, Robot> GetRobotToIdMap()
+    public Dictionary<string, Robot> GetIdToRobotMap()
     {
         return m_IdToRobotMap;
     }

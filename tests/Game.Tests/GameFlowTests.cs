@@ -439,7 +439,7 @@ public class GameFlowTests : IDisposable
 
 		GameHost host = Begin(data_dir);
 		Play.Run(host, "new", "wait 0.5");
-		Dictionary<string, Robot> robots = LevelUtil.GetRobotSpawnState().GetRobotToIdMap().Values.ToDictionary(_robot => _robot.GetName());
+		Dictionary<string, Robot> robots = LevelUtil.GetRobotSpawnState().GetIdToRobotMap().Values.ToDictionary(_robot => _robot.GetName());
 		Assert.Equal(new[] { "Cy", "Bea", "Ann" }, GetOrder(host, names, _name => !robots[_name].IsReadyToEnter()));
 		Play.Run(host, "wait 8");
 		LevelUtil.GetVariableState().SetVariable("go");
