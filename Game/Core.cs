@@ -80,7 +80,7 @@ public static class RandomUtil
 	public static int RandomInt( int _count )
 	{
 		float random = Random.value; 			  // [ 0 .. 1 ]
-		float scaled = random * ( float ) _count; // [ 0 .. Count ]
+		float scaled = random * _count; // [ 0 .. Count ]
 		int rounded = ( int ) scaled;			  // [ 0 .. Count )
 
 		// protect against edge case where random == 1.0f

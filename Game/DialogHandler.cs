@@ -274,9 +274,8 @@ public class DialogHandler : MonoBehaviour
 		// begins.
 		if (!string.IsNullOrEmpty(_node.GetPlayerText ()) && !_automatic && !m_ExitNodeActivated && !_node.HasEndDialogAction() && !_node.GetDisableCheckpoint()) 
 		{
-			DialogHistoryState history_state = LevelUtil.GetDialogHistoryState();
-			List<SaveDialogTraversedNode> traversed_node_list = history_state.GetTraversedNodeList(m_DialogData);
-			history_state.SetCheckpoint(m_DialogData, traversed_node_list.Count);
+			List<SaveDialogTraversedNode> traversed_node_list = dialog_history_state.GetTraversedNodeList(m_DialogData);
+			dialog_history_state.SetCheckpoint(m_DialogData, traversed_node_list.Count);
 		}
 
 		// Player text is shown before NPC text. Post-actions run only after both, so their effects

@@ -138,9 +138,7 @@ public class Robot : SpawnableRobot {
 				// The exit condition is only checked while no dialog is active, so a robot never
 				// leaves mid-conversation.
 				if(!m_DialogHandler.IsDialogActive()) {
-					RobotSpawn robot_spawn = m_RobotSpawn;
-					bool exit_condition = robot_spawn.CheckExitCondition();
-					if(exit_condition) {
+					if(m_RobotSpawn.CheckExitCondition()) {
 						SetState(InternalState.ReadyToDepart);
 					}
 				}
