@@ -37,7 +37,7 @@ public class LevelLoader : MonoBehaviour
   {
     MacroManager.DisableDevMode();
     SaveGameManager save_game_manager = SaveGameManager.GetInstance();
-    // Flag 16 blocks saving while the scene loads, so no save is written from a half-built state.
+    // The Loader flag blocks saving while the scene loads, so no half-built state is saved.
     save_game_manager.SetDisableFlag( 
       SaveGameManager.SaveDisableFlag.Loader, true
     );

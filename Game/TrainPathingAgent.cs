@@ -26,14 +26,14 @@ public class TrainPathingAgent : MonoBehaviour
 	private const float s_AngleThresh = 0.01f;
 	private const float s_LinearThresh = 0.01f;
 
-	/// <summary>
-	/// Path parameter is a float whose integer part is the segment index and fraction is progress
-	/// along that segment, e.g. 2.25 is a quarter of the way through segment 2.
-	/// </summary>
 	private InternalState m_State;
 
 	private Transform[] m_Path;
 	private Vector4[] m_ControlPath;
+	/// <summary>
+	/// Path parameter is a float whose integer part is the segment index and fraction is progress
+	/// along that segment, e.g. 2.25 is a quarter of the way through segment 2.
+	/// </summary>
 	private float m_PathParam;
 
 	private float m_TargetPathParam;
