@@ -686,9 +686,9 @@ public class DialogHandler : MonoBehaviour
 			return objective_state.IsObjectiveComplete(objective_id);
 
 		case DialogCondition.Condition.ObjectiveNotComplete:
-			string objective_id2 = _condition.GetObjectiveId();
-			ObjectiveState objective_state2 = LevelUtil.GetObjectiveState();
-			return !objective_state2.IsObjectiveComplete(objective_id2);
+			string incomplete_objective_id = _condition.GetObjectiveId();
+			ObjectiveState incomplete_objective_state = LevelUtil.GetObjectiveState();
+			return !incomplete_objective_state.IsObjectiveComplete(incomplete_objective_id);
 
 		case DialogCondition.Condition.VariableSet:
 			string variable_name = _condition.GetVariableName();
@@ -696,9 +696,9 @@ public class DialogHandler : MonoBehaviour
 			return variable_state.IsVariableSet(variable_name);
 
 		case DialogCondition.Condition.VariableNotSet:
-			string variable_name2 = _condition.GetVariableName();
-			VariableState variable_state2 = LevelUtil.GetVariableState();
-			return !variable_state2.IsVariableSet(variable_name2);
+			string unset_variable_name = _condition.GetVariableName();
+			VariableState unset_variable_state = LevelUtil.GetVariableState();
+			return !unset_variable_state.IsVariableSet(unset_variable_name);
 
 		case DialogCondition.Condition.RobotPresent:
 			string robot_spawn_id = _condition.GetRobotSpawnId();
@@ -706,14 +706,14 @@ public class DialogHandler : MonoBehaviour
 			return robot_spawn_state.IsRobotPresent(robot_spawn_id);
 
 		case DialogCondition.Condition.RobotNotPresent:
-			string robot_spawn_id2 = _condition.GetRobotSpawnId();
-			RobotSpawnState robot_spawn_state2 = LevelUtil.GetRobotSpawnState();
-			return !robot_spawn_state2.IsRobotPresent(robot_spawn_id2);
+			string absent_robot_spawn_id = _condition.GetRobotSpawnId();
+			RobotSpawnState absent_robot_spawn_state = LevelUtil.GetRobotSpawnState();
+			return !absent_robot_spawn_state.IsRobotPresent(absent_robot_spawn_id);
 
 		case DialogCondition.Condition.RobotDeparted:
-			string robot_spawn_id3 = _condition.GetRobotSpawnId();
-			RobotSpawnState robot_spawn_state3 = LevelUtil.GetRobotSpawnState();
-			return robot_spawn_state3.IsRobotDeparted(robot_spawn_id3);
+			string departed_robot_spawn_id = _condition.GetRobotSpawnId();
+			RobotSpawnState departed_robot_spawn_state = LevelUtil.GetRobotSpawnState();
+			return departed_robot_spawn_state.IsRobotDeparted(departed_robot_spawn_id);
 		}
 
 		// Condition kinds not handled above count as met.
@@ -753,15 +753,15 @@ public class DialogHandler : MonoBehaviour
 			break;
 
 		case DialogAction.Action.AddOther:
-			DialogHistoryState dialog_history_state2 = LevelUtil.GetDialogHistoryState();
+			DialogHistoryState add_other_history_state = LevelUtil.GetDialogHistoryState();
 			int other_node_id = _action.GetOtherNodeId();
-			dialog_history_state2.SetNodeDisabled(m_DialogData, other_node_id, false);
+			add_other_history_state.SetNodeDisabled(m_DialogData, other_node_id, false);
 			break;
 
 		case DialogAction.Action.RemoveOther:
-			DialogHistoryState dialog_history_state3 = LevelUtil.GetDialogHistoryState();
-			int other_node_id3 = _action.GetOtherNodeId();
-			dialog_history_state3.SetNodeDisabled(m_DialogData, other_node_id3, true);
+			DialogHistoryState remove_other_history_state = LevelUtil.GetDialogHistoryState();
+			int remove_other_node_id = _action.GetOtherNodeId();
+			remove_other_history_state.SetNodeDisabled(m_DialogData, remove_other_node_id, true);
 			break;
 
 		case DialogAction.Action.EndDialog:
@@ -775,16 +775,16 @@ public class DialogHandler : MonoBehaviour
 			break;
 
 		case DialogAction.Action.ClearVariable:
-			string variable_name2 = _action.GetVariableName();
-			VariableState variable_state2 = LevelUtil.GetVariableState();
-			variable_state2.ClearVariable(variable_name2);
+			string clear_variable_name = _action.GetVariableName();
+			VariableState clear_variable_state = LevelUtil.GetVariableState();
+			clear_variable_state.ClearVariable(clear_variable_name);
 			break;
 
 		case DialogAction.Action.SetReplacement:
-			string variable_name3 = _action.GetVariableName();
+			string replacement_name = _action.GetVariableName();
 			string variable_value = _action.GetVariableValue();
 			ReplacementState replacement_state = LevelUtil.GetReplacementState();
-			replacement_state.SetReplacement(variable_name3, variable_value, false);
+			replacement_state.SetReplacement(replacement_name, variable_value, false);
 			break;
 
 		case DialogAction.Action.TriggerNextStation:
@@ -801,8 +801,8 @@ public class DialogHandler : MonoBehaviour
 			break;
 
 		case DialogAction.Action.ClearNamedCamera:
-			CameraManager camera_manager2 = LevelUtil.GetCameraManager();
-			camera_manager2.ClearNamedCamera();
+			CameraManager clear_camera_manager = LevelUtil.GetCameraManager();
+			clear_camera_manager.ClearNamedCamera();
 			break;
 
 		case DialogAction.Action.SetHint:
@@ -812,8 +812,8 @@ public class DialogHandler : MonoBehaviour
 			break;
 
 		case DialogAction.Action.ClearHint:
-			HintState hint_state2 = LevelUtil.GetHintState();
-			hint_state2.ClearHint();
+			HintState clear_hint_state = LevelUtil.GetHintState();
+			clear_hint_state.ClearHint();
 			break;
 
 		case DialogAction.Action.FasterReadingSpeed:
@@ -828,13 +828,13 @@ public class DialogHandler : MonoBehaviour
 			break;
 
 		case DialogAction.Action.SlowerReadingSpeed:
-			SaveGameManager save_game_instance2 = SaveGameManager.GetInstance();
-			MacroSave macro_save2 = save_game_instance2.GetMacroSave();
-			macro_save2.m_ReadingSpeed = Mathf.Max(macro_save2.m_ReadingSpeed - 0.25f, 0.0f);
-			save_game_instance2.SaveMacroSave();
-			GameUI game_ui2 = GameUI.GetInstance();
-			DialogDisplay dialog_display2 = game_ui2.GetDialogDisplay();
-			dialog_display2.RefreshReadingSpeed();
+			SaveGameManager slower_save_game_instance = SaveGameManager.GetInstance();
+			MacroSave slower_macro_save = slower_save_game_instance.GetMacroSave();
+			slower_macro_save.m_ReadingSpeed = Mathf.Max(slower_macro_save.m_ReadingSpeed - 0.25f, 0.0f);
+			slower_save_game_instance.SaveMacroSave();
+			GameUI slower_game_ui = GameUI.GetInstance();
+			DialogDisplay slower_dialog_display = slower_game_ui.GetDialogDisplay();
+			slower_dialog_display.RefreshReadingSpeed();
 			break;
 		}
 	}
@@ -856,9 +856,9 @@ public class DialogHandler : MonoBehaviour
 				break;
 
 			case DialogAction.Action.RemoveFocusPoint:
-				FocusPointState focus_point_state2 = LevelUtil.GetFocusPointState();
+				FocusPointState remove_focus_point_state = LevelUtil.GetFocusPointState();
 				string remove_focus_point = action.GetFocusPoint();
-				focus_point_state2.SetFocusPoint(remove_focus_point, false, false);
+				remove_focus_point_state.SetFocusPoint(remove_focus_point, false, false);
 				break;
 
 			case DialogAction.Action.StartObjective:
@@ -962,16 +962,16 @@ public class DialogHandler : MonoBehaviour
 			break;
 
 		case DialogAction.Action.SetPlayerAnimatorBool:
-			MacroManager macro_manager2 = LevelUtil.GetMacroManager();
-			PlayerRobot player_robot2 = macro_manager2.GetPlayerRobot();
+			MacroManager set_bool_macro_manager = LevelUtil.GetMacroManager();
+			PlayerRobot set_bool_player_robot = set_bool_macro_manager.GetPlayerRobot();
 			string player_bool_name = _action.GetAnimatorField();
-			player_robot2.SetAnimationBool(player_bool_name, true);
+			set_bool_player_robot.SetAnimationBool(player_bool_name, true);
 			break;
 
 		case DialogAction.Action.SetRobotAnimatorBool:
 			string robot_bool_name = _action.GetAnimatorField();
-			RobotAnimation robot_anim2 = m_Robot.GetRobotAnimation();
-			robot_anim2.SetBool(robot_bool_name, true);
+			RobotAnimation set_bool_robot_anim = m_Robot.GetRobotAnimation();
+			set_bool_robot_anim.SetBool(robot_bool_name, true);
 			break;
 
 		case DialogAction.Action.SetGunAnimatorBool:
@@ -980,16 +980,16 @@ public class DialogHandler : MonoBehaviour
 			break;
 
 		case DialogAction.Action.ClearPlayerAnimatorBool:
-			MacroManager macro_manager3 = LevelUtil.GetMacroManager();
-			PlayerRobot player_robot3 = macro_manager3.GetPlayerRobot();
-			string player_bool_name2 = _action.GetAnimatorField();
-			player_robot3.SetAnimationBool(player_bool_name2, false);
+			MacroManager clear_bool_macro_manager = LevelUtil.GetMacroManager();
+			PlayerRobot clear_bool_player_robot = clear_bool_macro_manager.GetPlayerRobot();
+			string clear_player_bool_name = _action.GetAnimatorField();
+			clear_bool_player_robot.SetAnimationBool(clear_player_bool_name, false);
 			break;
 
 		case DialogAction.Action.ClearNPCAnimatorBool:
-			string robot_bool_name2 = _action.GetAnimatorField();
-			RobotAnimation robot_anim3 = m_Robot.GetRobotAnimation();
-			robot_anim3.SetBool(robot_bool_name2, false);
+			string clear_robot_bool_name = _action.GetAnimatorField();
+			RobotAnimation clear_bool_robot_anim = m_Robot.GetRobotAnimation();
+			clear_bool_robot_anim.SetBool(clear_robot_bool_name, false);
 			break;
 
 		case DialogAction.Action.ClearGunAnimatorBool:
